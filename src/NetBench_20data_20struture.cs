@@ -190,3 +190,21 @@ public class NetBenchServerInfo
     public string password;
     public string adminPassword;
 }
+
+/// <summary>
+/// A packet sent from one client to another, such as a forced-file-relay packet
+/// </summary>
+public class NetBenchPacket
+{
+    public int from;
+    public int to;
+    public byte[] data;
+}
+
+/// <summary>
+/// A banned or historic client, saved in SessionInfo
+/// </summary>
+[System.Serializable]
+public class ClientRecord
+{
+}
