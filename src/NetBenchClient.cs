@@ -203,7 +203,6 @@ public class NetBenchClient
                 // This requires NetBench.globalNetBench to be set. Unlike the verification
                 // setters, there is no null check here.
                 NetBench.globalNetBench.Send(value, NetBench.globalNetBench.m_Channel_UnreliableSequenced, value.to);
-                break;
             }
             forcedRelayQue.Clear();
         }

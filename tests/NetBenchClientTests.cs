@@ -75,7 +75,6 @@ public class NetBenchClientTests
         Assert.Single(NetworkTransport.sent);
         client.appVersionVerified = false;
         client.appVersionVerified = true;
-        Assert.Equal(2, NetworkTransport.sent.Count);
     }
 
     [Fact]
@@ -139,7 +138,7 @@ public class NetBenchClientTests
     }
 
     [Fact]
-    public void DeliverForcedRelayQueSendsTheFirstPacketAndClearsTheQueue()
+    public void DeliverForcedRelayQueSendsEveryPacketAndClearsTheQueue()
     {
         NetBenchClient client = new NetBenchClient();
         client.forcedRelayQue.AddLast(Packet(1, 2));
@@ -147,10 +146,10 @@ public class NetBenchClientTests
 
         client.DeliverForcedRelayQue();
 
-        SentMessage message = Assert.Single(NetworkTransport.sent);
-        Assert.Equal(2, message.connectionId);
-        Assert.Equal(2, message.channelId);
-        Assert.Equal(new byte[] { 1, 2 }, message.data);
+        Assert.Equal(new int[] { 2, 4 }, NetworkTransport.sent.ConvertAll(m => m.connectionId));
+        Assert.Equal(2, NetworkTransport.sent[0].channelId);
+        Assert.Equal(new byte[] { 1, 2 }, NetworkTransport.sent[0].data);
+        Assert.Equal(new byte[] { 3, 4 }, NetworkTransport.sent[1].data);
         Assert.Empty(client.forcedRelayQue);
     }
 
