@@ -75,6 +75,7 @@ public class NetBenchClientTests
         Assert.Single(NetworkTransport.sent);
         client.appVersionVerified = false;
         client.appVersionVerified = true;
+        Assert.Equal(2, NetworkTransport.sent.Count);
     }
 
     [Fact]
