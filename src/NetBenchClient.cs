@@ -140,36 +140,36 @@ public class NetBenchClient
     /// ClientPartialPDUDeletion runs even when the dictionary is null or the id is absent. Partial
     /// PDU state for that id is cleared either way.
     /// </summary>
-    public static void Remove(Dictionary<int,NetBenchClient> original, int fromID, NetBench nbManager){
-        if(original!=null){
-            NetBenchClient v = null;
-            original.TryGetValue(fromID, out v);
+    public static void Remove(Dictionary<int,NetBenchClient> clients, int fromID, NetBench nbManager){
+        if(clients!=null){
+            NetBenchClient client = null;
+            clients.TryGetValue(fromID, out client);
 
-            if(v!=null){
+            if(client!=null){
 
 
                 //delete forcedFileTransfers!
                 if(nbManager!=null){
                     // Matching packets are collected first and removed afterwards. Removing from a
                     // LinkedList inside its own foreach would invalidate the enumerator and throw.
-                    LinkedList<NetBenchPacket> temp = new LinkedList<NetBenchPacket>();
-                    foreach (NetBenchPacket value in nbManager.forcedFileRelay)
+                    LinkedList<NetBenchPacket> dropped = new LinkedList<NetBenchPacket>();
+                    foreach (NetBenchPacket packet in nbManager.forcedFileRelay)
                     {
                         // This drops relay packets both sent by and addressed to the leaving
                         // client.
-                        if((value.from == v.id) || (value.to == v.id))
+                        if((packet.from == client.id) || (packet.to == client.id))
                         {
-                            temp.AddLast(value);
+                            dropped.AddLast(packet);
                         }
                     }
 
-                    foreach (NetBenchPacket value in temp)
+                    foreach (NetBenchPacket packet in dropped)
                     {
-                        nbManager.forcedFileRelay.Remove(value);
+                        nbManager.forcedFileRelay.Remove(packet);
                     }
                 }
                 
-                original.Remove( fromID );
+                clients.Remove( fromID );
             }
         }
         if(nbManager!=null){
@@ -198,11 +198,11 @@ public class NetBenchClient
     public void DeliverForcedRelayQue() {
         if (forcedRelayQue.Count > 0)
         {
-            foreach (NetBenchPacket value in forcedRelayQue)
+            foreach (NetBenchPacket packet in forcedRelayQue)
             {
                 // This requires NetBench.globalNetBench to be set. Unlike the verification
                 // setters, there is no null check here.
-                NetBench.globalNetBench.Send(value, NetBench.globalNetBench.m_Channel_UnreliableSequenced, value.to);
+                NetBench.globalNetBench.Send(packet, NetBench.globalNetBench.m_Channel_UnreliableSequenced, packet.to);
             }
             forcedRelayQue.Clear();
         }
@@ -212,11 +212,11 @@ public class NetBenchClient
     /// This only acts while the quota is positive. Overshoot is clamped to 0, which also clears the
     /// freeze through the setter. Example: a quota of 100 relieved by 150 becomes -50, then 0.
     /// </summary>
-    internal void RelieveByteQuota(int v)
+    internal void RelieveByteQuota(int amount)
     {
         if (byteQuota > 0)
         {
-            byteQuota -= v;
+            byteQuota -= amount;
             if (byteQuota < 0)
             {
                 byteQuota = 0;
@@ -227,9 +227,9 @@ public class NetBenchClient
     /// <summary>
     /// Any index other than 2 through 8, including 0, 1 and negatives, maps to customInt1.
     /// </summary>
-    internal int CustomIntGet (int v)
+    internal int CustomIntGet (int index)
     {
-        switch (v)
+        switch (index)
         {
             default:
                 return customInt1;
@@ -252,9 +252,9 @@ public class NetBenchClient
     /// <summary>
     /// As with CustomIntGet, out-of-range indices write to customInt1.
     /// </summary>
-    internal void CustomIntSet(int v, int newVal)
+    internal void CustomIntSet(int index, int newVal)
     {
-        switch (v)
+        switch (index)
         {
             default:
                 customInt1 = newVal;
@@ -287,21 +287,21 @@ public class NetBenchClient
     /// <summary>
     /// Use the UI inside your legacy OnGUI to set the custom int of this client.
     /// </summary>
-    /// <param name="v"></param>
-    internal void SetIntUI(int v) {
+    /// <param name="index"></param>
+    internal void SetIntUI(int index) {
         GUILayout.BeginHorizontal();
-        GUILayout.Label("customInt" + v + ":");
-        int newVal = CustomIntGet(v);
+        GUILayout.Label("customInt" + index + ":");
+        int newVal = CustomIntGet(index);
         string asStr = newVal.ToString();
-        string f = GUILayout.TextField(asStr, GUILayout.MinWidth(128));
+        string typed = GUILayout.TextField(asStr, GUILayout.MinWidth(128));
 
         // Text that does not parse as an int leaves the value unchanged. The setter is called only
         // when the parsed value actually differs.
-        if (int.TryParse(f, out newVal))
+        if (int.TryParse(typed, out newVal))
         {
-            if (newVal != CustomIntGet(v))
+            if (newVal != CustomIntGet(index))
             {
-                CustomIntSet( v, newVal);
+                CustomIntSet( index, newVal);
             }
         }
         GUILayout.EndHorizontal();

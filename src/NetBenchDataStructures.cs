@@ -129,18 +129,18 @@ public class NetBenchPersistentData
     /// data2 null, gives 16 + 20 + 100 = 136.
     /// </summary>
     public int EstimatedSize(){
-        int v = 0;
+        int size = 0;
 
             // A null creatorID adds nothing. An empty one also adds 0 bytes.
             if (creatorID != null)
             {
-                v += System.Text.Encoding.Unicode.GetByteCount( creatorID);
+                size += System.Text.Encoding.Unicode.GetByteCount( creatorID);
             }
 
         int add;
 
         add = 20; //Probability var estimated size
-        v += add;
+        size += add;
 
         // Null payload arrays count as zero length, so the method never throws on unset data.
         if (data0 != null)
@@ -151,7 +151,7 @@ public class NetBenchPersistentData
         {
             add = 0;
         }
-        v += add;
+        size += add;
 
         if (data1 != null)
         {
@@ -162,7 +162,7 @@ public class NetBenchPersistentData
             add = 0; 
         }
 
-        v += add;
+        size += add;
 
         if (data2 != null)
         {
@@ -173,8 +173,8 @@ public class NetBenchPersistentData
             add = 0;
         }
 
-        v += add;
-        return v;
+        size += add;
+        return size;
     }
 }
 
