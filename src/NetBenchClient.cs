@@ -99,12 +99,11 @@ public class NetBenchClient
     {
         get
         {
-            bool v = false;
             if(serverVersionVerified && appVersionVerified)
             {
-                v = true;
+                return true;
             }
-            return v;
+            return false;
         }
     }
 
@@ -132,7 +131,7 @@ public class NetBenchClient
     /// <summary>
     /// Gets the byte quota of the player.
     /// </summary>
-    public int byteQuota { get { return _byteQuota; } set { if (value != _byteQuota) { if (value == 0.0f) { if (_byteQuotaFrozen) { _byteQuotaFrozen = false; } } else { if (!byteQuotaFrozen) { if (value > (4.0f * 1048576.0f)) { _byteQuotaFrozen = true; } } } _byteQuota = value; } } }
+    public int byteQuota { get { return _byteQuota; } set { if (value != _byteQuota) { if (value == 0) { if (_byteQuotaFrozen) { _byteQuotaFrozen = false; } } else { if (!byteQuotaFrozen) { if (value > (4 * 1048576)) { _byteQuotaFrozen = true; } } } _byteQuota = value; } } }
     private bool _byteQuotaFrozen = false;
     private int _byteQuota;
 
@@ -292,8 +291,7 @@ public class NetBenchClient
         GUILayout.BeginHorizontal();
         GUILayout.Label("customInt" + index + ":");
         int newVal = CustomIntGet(index);
-        string asStr = newVal.ToString();
-        string typed = GUILayout.TextField(asStr, GUILayout.MinWidth(128));
+        string typed = GUILayout.TextField(newVal.ToString(), GUILayout.MinWidth(128));
 
         // Text that does not parse as an int leaves the value unchanged. The setter is called only
         // when the parsed value actually differs.
